@@ -29,8 +29,15 @@ namespace StandIn
         public static void Main(string[] args)
         {
             ServiceHost host = Start(int.Parse(args[0]));
-            Console.WriteLine("Servidor de aplicaciones (sustituto) escuchando en " + host.BaseAddresses[0] + "IKNmFanumWCF");
+            Console.WriteLine("Servidor de aplicaciones (sustituto) escuchando en " + host.Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
+        }
+
+        private object DataOf(string ProviderName)
+        {
+            object data;
+            providers.TryGetValue(ProviderName, out data);
+            return data;
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -43,8 +50,7 @@ namespace StandIn
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
-            object data;
-            providers.TryGetValue(ProviderName, out data);
+            object data = DataOf(ProviderName);
             RecsOut = data == null ? 0 : 1;
             Params = new object[] { CommandText };
             OwnerData = ProviderName;
@@ -63,10 +69,8 @@ namespace StandIn
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            object data;
-            providers.TryGetValue(ProviderName, out data);
             OwnerData = ProviderName;
-            return data;
+            return DataOf(ProviderName);
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
