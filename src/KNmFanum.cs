@@ -17,8 +17,8 @@ namespace KNmFanumBD
     public class KNmFanum : IKNmFanum, Midas.IAppServer, IDisposable
     {
         /// <summary>
-        /// Session channel created by Set_Appserver and replaced on every reconnect. Dispose closes
-        /// only the current one.
+        /// Session channel created by Set_Appserver and replaced on every reconnect, which aborts
+        /// the old one. Dispose closes the current one.
         /// </summary>
         private IKNmFanumWCF com;
         /// <summary>
@@ -45,14 +45,13 @@ namespace KNmFanumBD
 
         /// <summary>
         /// Builds a new channel and logs in again with the saved input. A login result of 1 becomes
-        /// a COMException carrying the server's error text. Any exception here reaches the caller
+        /// a COMException carrying its error text, the server's or that of a connection lost during
+        /// the login. Any exception here reaches the caller
         /// without the retried call being made.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(this.g_valueA, this.g_valueB);
-            // If ProgramLogin hits a connection loss or timeout itself, it returns 0, not 1, so
-            // this check passes without a real login.
             if (ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
             {
                 throw new COMException(this.g_Txterror);
@@ -95,17 +94,10 @@ namespace KNmFanumBD
                 return valor;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException err)
             {
-                InicializaServer(); 
-                valor = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (valor == null)
-                {
-                    return DBNull.Value;
-                }
-                return valor;
-
-
+                // The server may already have applied the update, so it is not sent again.
+                throw new COMException(err.GetType().FullName + Message);
             }
 
 
@@ -341,8 +333,7 @@ namespace KNmFanumBD
         public Int32  ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
             // Returns the service result, where 1 means login failed. A connection loss or timeout
-            // returns 0 and puts the message in p_txtError, so callers cannot tell it apart from
-            // the service's own 0.
+            // also returns 1, with the message in p_txtError.
             try
             {
                 // Saved before the cast, so even input that fails the cast is what a later
@@ -364,13 +355,13 @@ namespace KNmFanumBD
             {
                 p_data_out = 0;
                 p_txtError = err.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException err)
             {
                 p_data_out =0;
                 p_txtError = err.Message;
-                return 0; 
+                return 1; 
 
             }
 
@@ -582,8 +573,8 @@ namespace KNmFanumBD
 
         }
         /// <summary>
-        /// Reconnects and retries once on both connection loss and timeout. The retry repeats the
-        /// cast, and its exceptions are not wrapped.
+        /// Reconnects and retries once on connection loss; a timeout is reported with the inactivity
+        /// message. The retry repeats the cast, and its exceptions are not wrapped.
         /// </summary>
         public Int32 EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -612,15 +603,10 @@ namespace KNmFanumBD
                 return valor;
             }
 
-            catch (TimeoutException)
+            catch (TimeoutException err)
             {
-                InicializaServer();
-                object[] pData = (object[])pDataIN;
-                object[] pDataout;
-                Int32 valor = com.EjecutarSQL(pData, out pDataout, out pStError);
-                pDataOUT = pDataout;
-                return valor;
-
+                // The server may already have run the SQL, so it is not sent again.
+                throw new COMException(err.GetType().FullName + "  " + Message);
             }
             catch (Exception err)
             {
@@ -643,6 +629,8 @@ namespace KNmFanumBD
 
             //Obtenemos el canal de comunicaciones
 
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = ch.Channel; 
 
          

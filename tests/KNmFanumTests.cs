@@ -194,41 +194,46 @@ namespace KNmFanumBD.Tests
         public void ReconnectingCallsLogInAgainAfterADroppedSession()
         {
             KNmFanum fanum = LoggedIn("secreto");
-            int errors, recsOut;
-            object owner = null, parameters = "", dataOut;
-            string error;
-            DropSession();
-            Assert.Same(DBNull.Value, fanum.AS_ApplyUpdates("dsp", "delta", 0, out errors, ref owner));
-            Assert.Equal("ana", GenericOut(fanum)[0]);
+            int recsOut;
+            object owner = null, parameters = "";
             DropSession();
             Assert.Null(fanum.AS_GetRecords("dsp", -1, out recsOut, 0, "", ref parameters, ref owner));
             Assert.Equal("ana", GenericOut(fanum)[0]);
-            DropSession();
-            Assert.Equal(0, fanum.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-            Assert.Equal("ana", GenericOut(fanum)[0]);
         }
 
+        /// <summary>
+        /// Here the first call after a dropped session times out. Updates and SQL the server may
+        /// already have run are not sent again.
+        /// </summary>
         [Fact]
         public void OtherCallsReportTheInactivityMessageAfterADroppedSession()
         {
             KNmFanum fanum = LoggedIn("secreto");
-            object dataOut;
+            object dataOut, owner = null;
+            string error;
+            int errors;
             DropSession();
             Assert.EndsWith("ingrese nuevamente", Assert.Throws<COMException>(() => fanum.Generic(DBNull.Value, out dataOut)).Message);
             KNmFanum other = LoggedIn("secreto");
             DropSession();
             Assert.EndsWith("ingrese nuevamente", Assert.Throws<COMException>(() => other.BuscarFechaServidor()).Message);
+            KNmFanum updating = LoggedIn("secreto");
+            DropSession();
+            Assert.EndsWith("ingrese nuevamente", Assert.Throws<COMException>(() => updating.AS_ApplyUpdates("dsp", "delta", 0, out errors, ref owner)).Message);
+            KNmFanum sql = LoggedIn("secreto");
+            DropSession();
+            Assert.EndsWith("ingrese nuevamente", Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
         }
 
         [Fact]
         public void AFailedLoginAgainReachesTheReconnectingCall()
         {
             KNmFanum fanum = LoggedIn("");
-            object dataOut;
-            string error;
+            int recsOut;
+            object owner = null, parameters = "";
             DropSession();
             Assert.Equal("Usuario o contraseña vacíos",
-                Assert.Throws<COMException>(() => fanum.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
+                Assert.Throws<COMException>(() => fanum.AS_GetRecords("dsp", -1, out recsOut, 0, "", ref parameters, ref owner)).Message);
         }
     }
 }
