@@ -18,7 +18,7 @@ namespace KNmFanumBD
          /// <summary>
          /// Must be called first: it creates the channel every other member uses.
          /// </summary>
-         void Set_Appserver(String valueA, String valueB);
+         void Set_Appserver(String host, String port);
 
         /// <summary>
         /// Returns 1 on login failure, with the reason in p_txtError.

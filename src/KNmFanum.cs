@@ -31,8 +31,8 @@ namespace KNmFanumBD
         /// <summary>
         /// The two Set_Appserver arguments, kept so a reconnect builds the channel the same way.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         /// <summary>
         /// Text shown to the user in place of the WCF message when a call times out or the
         /// connection drops.
@@ -51,7 +51,7 @@ namespace KNmFanumBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(this.g_valueA, this.g_valueB);
+            Set_Appserver(this.g_host, this.g_port);
             if (ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
             {
                 throw new COMException(this.g_Txterror);
@@ -616,16 +616,16 @@ namespace KNmFanumBD
 
         // Implementacion de metodos 
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String host, String port)
         {
            
             // Stored before the channel is built, so InicializaServer can repeat the same
             // discovery later.
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_host = host;
+            this.g_port = port;
 
             //Realizar el descubrimiento de los servicios disponibles
-            ServiceWrapper<IKNmFanumWCF> ch = new ServiceWrapper<IKNmFanumWCF>(valueA, valueB);
+            ServiceWrapper<IKNmFanumWCF> ch = new ServiceWrapper<IKNmFanumWCF>(host, port);
 
             //Obtenemos el canal de comunicaciones
 

@@ -5,17 +5,16 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Finds the service of contract T on the application server and opens a session channel to it.
-    /// valueA is the server's host name or address, valueB its port; the endpoint is named after
-    /// the contract.
+    /// The endpoint is named after the contract: net.tcp://host:port/ followed by T's name.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(String valueA, String valueB)
+        public ServiceWrapper(String host, String port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             Channel = factory.CreateChannel();
         }
     }
