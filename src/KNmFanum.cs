@@ -127,9 +127,7 @@ namespace KNmFanumBD
             }
 
             object[] pParams;
-            // The "!(Params is DBNull)" part is always true once the first test passes, because an
-            // object[] is never DBNull.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 pParams = (object[])Params;
             }
