@@ -514,8 +514,7 @@ namespace KNmFanumBD
             try
             {
                 object[] pData = (object[])pDataIN;
-                Int32 valor = com.GenerarRMT(pData);
-                return valor; 
+                return com.GenerarRMT(pData);
             }
               catch (FaultException err)
             {
