@@ -46,8 +46,7 @@ namespace KNmFanumBD
         /// <summary>
         /// Builds a new channel and logs in again with the saved input. A login result of 1 becomes
         /// a COMException carrying its error text, the server's or that of a connection lost during
-        /// the login. Any exception here reaches the caller
-        /// without the retried call being made.
+        /// the login. Any exception here reaches the caller without the retried call being made.
         /// </summary>
         private void InicializaServer()
         {
